@@ -346,7 +346,7 @@ public class Cliente : MonoBehaviour
 		mPlayer.chapas = msg.chapas;
 		mPlayer.copasSolitario = msg.copasSolo;
 		mPlayer.copasEquipo = msg.copasEquipo;
-		mPlayer.lastFreeChapas.AddSeconds(msg.nextFreeChapas);
+		mPlayer.lastFreeChapas = DateTime.Now.AddSeconds(msg.nextFreeChapas);
 		mPlayer.trofeosDeGloria = msg.trofeosGloria;
 		mPlayer.gremioInfo.gremioID = msg.gremioID;
 		mPlayer.gremioInfo.rango = msg.gremioRango;
@@ -401,6 +401,7 @@ public class Cliente : MonoBehaviour
 		msg.valorApuesta = valorApuesta;
 		msg.jugadoresMax = playersMax;
 		client.Send(MessageType.SearchGame, msg);
+		TrucoAnalytic.NuevosDatosPartidaPreferencia(playersMax, valorApuesta);
 	}
 
 	public void CancelarBusqueda()

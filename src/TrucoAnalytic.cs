@@ -150,6 +150,11 @@ public static class TrucoAnalytic
 
     public static void BusquedaEnRanking(bool isGlobal, int tamañoMesa)
     {
+        Misc.dict.Clear();
+        Misc.dict[Misc.PARAM_UBICACION_RANKING] = isGlobal;
+        Misc.dict[Misc.PARAM_TIPO_RANKING] = tamañoMesa;
+
+        Analytics.CustomEvent(Misc.EVENT_NAME, Misc.dict);
     }
 
     public static void EnviarADSPartidasCompletado()

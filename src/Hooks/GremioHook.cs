@@ -107,6 +107,7 @@ namespace Hooks
         public static string GremioID { get => Interfaz.ins.mClient.LocalPlayer.gremioInfo.gremioID; }
         public static int GremioRango { get => Interfaz.ins.mClient.LocalPlayer.gremioInfo.rango; }
         public static int MiMesaAmistosa { get; private set; }
+        public enum SubGremiosMesas { Unirse, Salir }
         private Dictionary<int, SockMesaGremio> cacheMesaDeGremio = new Dictionary<int, SockMesaGremio>();
         public static bool MostradoCache { get; private set; }
 

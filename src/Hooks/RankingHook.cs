@@ -146,6 +146,7 @@ namespace Hooks
             }
             // Counted only when a real server request goes out, not on cache hits.
             TrucoAnalytic.HookInteraccion.revisionesDeRanking++;
+            TrucoAnalytic.BusquedaEnRanking(isGlobal, currentTrofeoSelected);
             Interfaz.ins.mClient.BuscarRanking(currentTrofeoSelected, isGlobal);
         }
 
@@ -200,7 +201,7 @@ namespace Hooks
                 normalWindow.tSinJugadores.text = string.Empty;
                 for (int i = 0; i < players.Count; i++)
                 {
-                    RankingSock s = Instantiate(sockRankingNormalPrefab).GetComponent<RankingSock>();
+                    HooksSock.SockGloria s = Instantiate(sockRankingNormalPrefab).GetComponent<HooksSock.SockGloria>();
                     s.transform.SetParent(normalWindow.content, false);
                     // Ranks are 1-based and follow the server order.
                     s.SetInfo(i + 1, players[i]);
