@@ -89,7 +89,6 @@ public class Cliente : MonoBehaviour
 
 	IEnumerator ProbarConexion()
 	{
-		IPHostEntry host = System.Net.Dns.GetHostEntry("google.com");
 		WaitForSeconds wait = new WaitForSeconds(3);
 		while (true)
 		{

@@ -151,6 +151,9 @@ public static class Escena
 		{
 			a.SetValue(Vista(e, nombre + "[" + i + "]", padre), i);
 		}
+		// A group of toggles starts with its first one on, as a toggle group does.
+		if (e == typeof(Toggle) && n > 0)
+			((Toggle)a.GetValue(0)).isOn = true;
 		return a;
 	}
 

@@ -26,7 +26,7 @@ public partial class Servidor
 
 	List<Mesa> mesas = new List<Mesa>();
 	Dictionary<string, List<Sesion>> colas = new Dictionary<string, List<Sesion>>();
-	int sigId = 1000;
+	int sigId = 1001;
 
 	void Buscar(Sesion s, SearchGameMessage b)
 	{
@@ -50,12 +50,12 @@ public partial class Servidor
 
 	void Propia()
 	{
-		Sentar(10, 2, new List<Sesion>()).propia = true;
+		Sentar(10, 2, new List<Sesion>(), 1000).propia = true;
 	}
 
-	Mesa Sentar(int apuesta, int max, List<Sesion> hs)
+	Mesa Sentar(int apuesta, int max, List<Sesion> hs, int id = 0)
 	{
-		var m = new Mesa { id = sigId++, apuesta = apuesta, max = max, ses = new Sesion[max], nombres = new string[max], ids = new string[max], cartas = new int[max, 3], usada = new bool[max, 3], enRonda = Enumerable.Repeat(-1, max).ToArray() };
+		var m = new Mesa { id = id > 0 ? id : sigId++, apuesta = apuesta, max = max, ses = new Sesion[max], nombres = new string[max], ids = new string[max], cartas = new int[max, 3], usada = new bool[max, 3], enRonda = Enumerable.Repeat(-1, max).ToArray() };
 		mesas.Add(m);
 		var mazo = Enumerable.Range(0, 40).OrderBy(x => rnd.Next()).ToList();
 		m.vira = mazo[39];
@@ -354,17 +354,17 @@ public partial class Servidor
 			Env(x, MessageType.FinishGame, new FinishGameMessage { type = 1, victoria = g == 0, chapas = m.apuesta });
 			x.mesa = null;
 		}
-		if (m.propia) Luego(2f, Propia);
+		if (m.propia) Propia();
 	}
 
 	void Resultado(Mesa m, int s, bool v)
 	{
 		var x = m.ses[s];
 		var c = x.cuenta;
-		int copas = v ? 10 : -5, exp = v ? 20 : 5;
-		c.chapas += v ? m.apuesta : -m.apuesta;
-		if (m.max == 2) c.copasSolo = Math.Max(0, c.copasSolo + copas);
-		else c.copasEquipo = Math.Max(0, c.copasEquipo + copas);
+		int copas = v ? 10 : 5, exp = v ? 20 : 5, signo = v ? 1 : -1;
+		c.chapas += signo * m.apuesta;
+		if (m.max == 2) c.copasSolo = Math.Max(0, c.copasSolo + signo * copas);
+		else c.copasEquipo = Math.Max(0, c.copasEquipo + signo * copas);
 		c.exp += exp;
 		if (v) c.victorias++;
 		else c.derrotas++;

@@ -16,7 +16,7 @@ public partial class Servidor
 	class Cuenta
 	{
 		public string id, alias = "", gremio = "none";
-		public int exp, chapas = 500, copasSolo, copasEquipo, gloria, victorias, derrotas, rango, torneo;
+		public int exp, chapas = 1000, copasSolo, copasEquipo, gloria, victorias, derrotas, rango, torneo;
 		public DateTime gratis = DateTime.Now;
 	}
 
@@ -238,7 +238,7 @@ public partial class Servidor
 				Rapido(s, ok ? Tipo.AliasCorrecto : Tipo.AliasIncorrecto, info);
 				break;
 			case 2: DejarMesa(s); break;
-			case 3: Rapido(s, Tipo.ResponsePeticionDeMesas, string.Concat(mesas.Where(m => !m.fin).Select(m => m.id + "_" + string.Join(" - ", m.nombres) + "_" + m.espect.Count + "_" + m.max / 2 + "vs" + m.max / 2 + ":"))); break;
+			case 3: Rapido(s, Tipo.ResponsePeticionDeMesas, string.Concat(mesas.Select(m => m.id + "_" + string.Join(" - ", m.nombres) + "_" + m.espect.Count + "_" + m.max / 2 + "vs" + m.max / 2 + ":"))); break;
 			case 4: Espectar(s, f.aux); break;
 			case 5:
 				if (s.mesa != null && s.asiento >= 0) ATodos(s.mesa, MessageType.FraseEstrategica, new FraseEstrategicaMesssage { posPlayer = s.asiento, index = f.aux });
@@ -265,8 +265,7 @@ public partial class Servidor
 		if (orden == "mantenimiento" && a.Length > 1 && int.TryParse(a[1], out aux))
 		{
 			ATodos(MessageType.FastResponse, new FastResponseMessage { mType = (byte)Tipo.Mantenimiento, info = "", aux = aux });
-			foreach (var x in sesiones.Values.ToList()) Cerrar(x);
-			Console.WriteLine("mantenimiento de " + aux + " minutos: avisadas y cerradas " + sesiones.Count + " conexiones");
+			Console.WriteLine("mantenimiento de " + aux + " minutos: avisadas " + sesiones.Count + " conexiones");
 		}
 		else if (orden == "popmantenimiento")
 		{
