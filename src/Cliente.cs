@@ -183,7 +183,7 @@ public class Cliente : MonoBehaviour
 	void ConectToServer()
 	{
 		Interfaz.ins.CambiarPanelPrimario(Interfaz.ins.cargaInicial.panel);
-		for(int i = 0; i < Interfaz.ins.CantSubPaneles; i++)
+		for(int i = Interfaz.ins.CantSubPaneles; i > 0; i--)
 		{
 			Interfaz.ins.RetrocederPaneles();
 		}

@@ -36,7 +36,7 @@ public static class Escena
 		{ "eslabonChatPrefab", typeof(EslabonChat) }, { "eslabonMesaPrefab", typeof(EslabonMesa) },
 		{ "headerTorneosPrefab", null }, { "headerPremioPrefab", null }, { "headerResultado", null }, { "headerEnCurso", null }
 	};
-	static readonly string[] ocultos = { "cuadro", "sinSeñalObj", "tNuevasChapas", "tLog", "cartaRepartida" };
+	static readonly string[] ocultos = { "cuadro", "sinSeñalObj", "tNuevasChapas", "tLog", "cartaRepartida", "salirBtn" };
 	static Dictionary<Type, Component> escena;
 	static Transform raizPrefabs;
 

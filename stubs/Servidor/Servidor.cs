@@ -199,10 +199,6 @@ public partial class Servidor
 		if (s.cuenta != null) Estado();
 	}
 
-	void Cerrar(Sesion s)
-	{
-		Luego(0.5f, () => { s.conn.Disconnect(); Quitar(s.conn.connectionId); });
-	}
 
 	void ChapasGratis(NetworkMessage n, Sesion s, Cuenta c)
 	{
@@ -275,7 +271,6 @@ public partial class Servidor
 		else if (orden == "kick" && s != null)
 		{
 			Rapido(s, Tipo.Kikeado);
-			Cerrar(s);
 			Console.WriteLine("expulsado " + Alias(c));
 		}
 		else if (orden == "aviso" && a.Length > 1)

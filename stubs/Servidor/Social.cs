@@ -160,6 +160,7 @@ public partial class Servidor
 		if (a == null) return;
 		a.ses.Remove(s);
 		s.amistosa = null;
+		Rapido(s, Tipo.SeUnioEnMesaAmistosa, "", 0);
 		if (a.ses.Count == 0) amistosas.Remove(a);
 		Avisar(a);
 	}

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
@@ -25,6 +27,7 @@ public abstract class Base : IDisposable
 	protected readonly StringWriter log = new StringWriter();
 	readonly TextWriter consola = Console.Out;
 	protected int puerto;
+	protected readonly List<string> oidos = new List<string>();
 
 	protected Base()
 	{
@@ -98,6 +101,41 @@ public abstract class Base : IDisposable
 	protected static Cliente Cliente
 	{
 		get { return Interfaz.ins.mClient; }
+	}
+
+	protected int Veces(string texto)
+	{
+		return log.ToString().Split(texto).Length - 1;
+	}
+
+	/// <summary>A second player on a bare client of its own: logs in with that token and, when given, takes the alias; the chat it hears goes to oidos.</summary>
+	protected NetworkClient Otro(string token, string alias = null)
+	{
+		NetworkClient c = new NetworkClient();
+		bool dentro = false, listo = alias == null;
+		c.RegisterHandler(MessageType.Login, n => dentro = true);
+		c.RegisterHandler(MessageType.FastResponse, n => listo |= n.ReadMessage<FastResponseMessage>().mType == (byte)FastResponseMessage.Type.AliasCorrecto);
+		c.RegisterHandler(MessageType.ChatRecibido, n => oidos.Add(n.ReadMessage<ChatResponseMessage>().mensaje));
+		c.Connect("127.0.0.1", puerto);
+		Esperar(() => c.isConnected, "otra conexión");
+		c.Send(MessageType.Login, new LoginMessage { correo = token, appVersion = Cliente.VERSION });
+		Esperar(() => dentro, "otro login");
+		if (alias != null)
+			Directo(c, 1, alias);
+		Esperar(() => listo, "alias del otro");
+		return c;
+	}
+
+	protected static void Directo(NetworkClient c, byte tipo, string info, int aux = 0)
+	{
+		c.Send(MessageType.FastDirectMessage, new FastDirectMessage { mType = tipo, info = info, aux = aux });
+	}
+
+	/// <summary>Creating a clan charges 1000 chips, leaving none.</summary>
+	protected static void CrearGremio(string nombre)
+	{
+		Tocar("GremioHook.AbrirEditorCrearGremio", "escribir editorCrearGremio.nombreInput " + nombre, "GremioHook.CrearGremio");
+		Esperar(() => Hooks.GremioHook.GremioID != "none" && Texto("tChapas") == "0", "gremio creado");
 	}
 
 	/// <summary>The program signs in, connects and logs in by itself; then the alias is chosen.</summary>

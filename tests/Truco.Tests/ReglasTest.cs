@@ -15,11 +15,6 @@ using Xunit;
 
 public abstract class BaseReglas : Base
 {
-	protected int Veces(string texto)
-	{
-		return Regex.Matches(log.ToString(), Regex.Escape(texto)).Count;
-	}
-
 	/// <summary>Manual disconnect, then what happens offline, then Setup and the new login.</summary>
 	protected void Reconectar(Action desconectado)
 	{

@@ -8,11 +8,6 @@ using Xunit;
 
 public abstract class Trabajos : Base
 {
-	protected int Veces(string texto)
-	{
-		return log.ToString().Split(texto).Length - 1;
-	}
-
 	protected static bool Activo(string objeto)
 	{
 		return Escena.Objeto(objeto).activeInHierarchy;
@@ -21,13 +16,6 @@ public abstract class Trabajos : Base
 	protected static Sprite Imagen(GameObject carta)
 	{
 		return carta.GetComponent<Image>().sprite;
-	}
-
-	/// <summary>Creating a clan charges 1000 chips, leaving none.</summary>
-	protected static void SinChapas()
-	{
-		Tocar("escribir editorCrearGremio.nombreInput Leones", "GremioHook.CrearGremio");
-		Esperar(() => Texto("tChapas") == "0", "gremio creado");
 	}
 
 	/// <summary>Waits for the player's turn and gives the first card it may throw, or -1 once the game is over.</summary>
@@ -106,7 +94,7 @@ public class BusquedaTest : Trabajos
 		Tocar("Cliente.BuscarPartida 10 2", "Cliente.CancelarBusqueda");
 		Pasar(3);
 		Assert.False(Activo("mesa.panel"));
-		SinChapas();
+		CrearGremio("Leones");
 		Assert.All(Interfaz.ins.apuestas.botones, b => Assert.False(b.interactable));
 	}
 }
@@ -192,7 +180,7 @@ public class ChapasGratisTest : Trabajos
 	{
 		Entrar();
 		Tocar("Cliente.TryGetChapasGratis");
-		SinChapas();
+		CrearGremio("Leones");
 		Tocar("Cliente.TryGetChapasGratis");
 		Esperar(() => Texto("tChapas") == "100", "chapas gratis");
 		Assert.True(Ve("tNuevasChapas: +100"));

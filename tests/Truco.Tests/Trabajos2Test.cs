@@ -11,27 +11,10 @@ using Xunit;
 
 public abstract class Trabajos2 : Base
 {
-	protected readonly List<string> oidos = new List<string>();
-
 	/// <summary>The texts on screen of every object of that name, in order.</summary>
 	protected static string[] Columna(string campo)
 	{
 		return Escena.Pantalla().Where(l => l.Contains("/" + campo + ": ")).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
-	}
-
-	/// <summary>A second player on a bare client of its own: logs in and takes the alias; the chat it hears goes to oidos.</summary>
-	protected NetworkClient Otro(string alias)
-	{
-		NetworkClient c = new NetworkClient();
-		bool listo = false;
-		c.RegisterHandler(MessageType.FastResponse, n => listo |= n.ReadMessage<FastResponseMessage>().mType == (byte)FastResponseMessage.Type.AliasCorrecto);
-		c.RegisterHandler(MessageType.ChatRecibido, n => oidos.Add(n.ReadMessage<ChatResponseMessage>().mensaje));
-		c.Connect("127.0.0.1", puerto);
-		Esperar(() => c.isConnected, "otro conectado");
-		c.Send(MessageType.Login, new LoginMessage { correo = "otro", appVersion = Cliente.VERSION });
-		c.Send(MessageType.FastDirectMessage, new FastDirectMessage { mType = 1, info = alias });
-		Esperar(() => listo, "alias del otro");
-		return c;
 	}
 }
 
@@ -95,7 +78,7 @@ public class AliasTest : Trabajos2
 		Assert.Equal("Error, the alias can only contain letters and digits.", Texto("aliasStay.tError"));
 		Pasar(0.3f);
 		Assert.False(Registro("directo 1"));
-		Otro("Tomado");
+		Otro("otro", "Tomado");
 		Tocar("escribir aliasStay.inputName Tomado", "Cliente.CambiarAlias");
 		Esperar(() => Texto("aliasStay.tError") == "Error, alias no permitido.", "alias tomado");
 		Assert.True(Escena.Objeto("aliasStay.panel").activeSelf && Escena.Objeto("aliasStay.inputName").GetComponent<InputField>().interactable);
@@ -224,7 +207,7 @@ public class ChatTest : Trabajos2
 		Assert.Equal(new[] { "Pepito", "Level: 1" }, new[] { Columna("tPlayerName").Single(), Columna("tLevel").Single() });
 		EslabonChat propia = UnityEngine.Object.FindObjectOfType<EslabonChat>();
 		Assert.False(propia.botonMutear.activeSelf);
-		NetworkClient otro = Otro("Rival");
+		NetworkClient otro = Otro("otro", "Rival");
 		otro.Send(MessageType.FastDirectMessage, new FastDirectMessage { mType = 10 });
 		otro.Send(MessageType.FastDirectMessage, new FastDirectMessage { mType = 11, info = "spam" });
 		EsperarVer("tMensaje: spam");

@@ -8,30 +8,6 @@ using Xunit;
 
 public abstract class Base3 : Base
 {
-	/// <summary>A second account on a raw connection of its own.</summary>
-	protected NetworkClient Otro(string token)
-	{
-		NetworkClient c = new NetworkClient();
-		bool dentro = false;
-		c.RegisterHandler(MessageType.Login, n => dentro = true);
-		c.Connect("127.0.0.1", puerto);
-		Esperar(() => c.isConnected, "otra conexión");
-		c.Send(MessageType.Login, new LoginMessage { correo = token, appVersion = Cliente.VERSION });
-		Esperar(() => dentro, "otro login");
-		return c;
-	}
-
-	protected static void Directo(NetworkClient c, byte tipo, string info, int aux = 0)
-	{
-		c.Send(MessageType.FastDirectMessage, new FastDirectMessage { mType = tipo, info = info, aux = aux });
-	}
-
-	protected static void CrearGremio(string nombre)
-	{
-		Tocar("GremioHook.AbrirEditorCrearGremio", "escribir editorCrearGremio.nombreInput " + nombre, "GremioHook.CrearGremio");
-		Esperar(() => GremioHook.GremioID != "none" && Texto("tChapas") == "0", "gremio creado");
-	}
-
 	/// <summary>The next start: a new scene and a new server, same data folder.</summary>
 	protected static Servidor NuevaEscena()
 	{
@@ -95,6 +71,7 @@ public class GremioTest : Base3
 		Entrar();
 		CrearGremio("Leones");
 		Directo(Otro("token-b"), 15, "100");
+		EsperarRegistro("directo 15");
 		Tocar("GremioHook.VerMiGremio");
 		EsperarVer("tCurrentPlayers: 2 / 30");
 		Tocar("SockPlayerGremio#2.AbrirSubPanel");
