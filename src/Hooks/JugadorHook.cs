@@ -130,7 +130,7 @@ namespace Hooks
 			foreach (string id in cartas.Split(char.Parse("_")))
 			{
 				Carta carta = CartaDatabase.carta[int.Parse(id)];
-				texto += carta.valor + " " + carta.pinta + "  ";
+				texto += carta.valor + " " + Lang.Tradu(carta.pinta.ToString()) + "  ";
 			}
 			tCartas.text = texto + "(" + value + ")";
 			tCartas.gameObject.SetActive(true);
