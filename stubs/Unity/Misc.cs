@@ -15,7 +15,6 @@ namespace UnityEngine;
 public static class Debug
 {
     public static void Log(object message) => Console.WriteLine(message);
-    public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
     public static void LogError(object message) => Console.WriteLine("Error: " + message);
 
     public static void LogException(Exception exception)
@@ -172,7 +171,6 @@ public class WWW : CustomYieldInstruction
 
     public string error { get; private set; }
     public byte[] bytes { get; private set; }
-    public bool isDone => done;
     public override bool keepWaiting => !done;
 
     public Texture2D texture

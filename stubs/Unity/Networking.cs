@@ -3,7 +3,6 @@ using System;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -19,7 +18,6 @@ public class MsgType
 {
     public const short Connect = 32;
     public const short Disconnect = 33;
-    public const short Highest = 47;
 }
 
 public enum QosType
@@ -158,24 +156,9 @@ public class NetworkMessage
 public class NetworkConnection
 {
     internal Link link;
-    internal NetworkClient client;
     public int connectionId;
-    public string address;
 
     public virtual bool Send(short msgType, MessageBase msg) => link.Send(msgType, msg);
-
-    // On the server the leave handler still runs.
-    public virtual void Disconnect()
-    {
-        if (client != null)
-        {
-            client.Disconnect();
-        }
-        else
-        {
-            NetworkServer.Drop(this);
-        }
-    }
 }
 
 // One TCP socket: framed writes under a lock, a reader thread, and the transport's ping and pong.
@@ -306,7 +289,7 @@ public class NetworkClient
     {
         Disconnect();
         Link l = link = new Link(new TcpClient());
-        connection = new NetworkConnection { connectionId = 1, address = serverIp, link = l, client = this };
+        connection = new NetworkConnection { connectionId = 1, link = l };
         ConnectionConfig config = topology?.DefaultConfig ?? new ConnectionConfig();
         Task.Run(() =>
         {
@@ -401,7 +384,6 @@ public static class NetworkServer
     static int lastId;
 
     public static int listenPort { get; private set; }
-    public static ReadOnlyCollection<NetworkConnection> connections => live.ToList().AsReadOnly();
     public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) => handlers[msgType] = handler;
 
     public static bool Listen(int serverPort)
@@ -437,12 +419,7 @@ public static class NetworkServer
             }
             Link link = new Link(tcp);
             link.Open();
-            NetworkConnection conn = new NetworkConnection
-            {
-                connectionId = Interlocked.Increment(ref lastId),
-                address = ((IPEndPoint)tcp.Client.RemoteEndPoint).Address.ToString(),
-                link = link
-            };
+            NetworkConnection conn = new NetworkConnection { connectionId = Interlocked.Increment(ref lastId), link = link };
             PlayerLoop.Post(() =>
             {
                 if (!ReferenceEquals(listener, l))
@@ -479,12 +456,6 @@ public static class NetworkServer
         {
             NetworkMessage.Deliver(handlers, MsgType.Disconnect, Link.Empty, conn);
         }
-    }
-
-    internal static void Drop(NetworkConnection conn)
-    {
-        conn.link.Close();
-        PlayerLoop.Post(() => Leave(conn));
     }
 
     public static bool SendToClient(int connectionId, short msgType, MessageBase msg)

@@ -31,9 +31,7 @@ public class Object
     public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
     public override string ToString() => name + " (" + GetType().FullName + ")";
 
-    public static Object Instantiate(Object original) => Cloner.Clone(original, null);
-    public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
+    public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original);
     public static void Destroy(Object obj) => PlayerLoop.Destroy(obj);
 
     public static void DontDestroyOnLoad(Object target)
@@ -51,10 +49,6 @@ public sealed class GameObject : Object
     internal bool active = true;
 
     public Transform transform { get; }
-
-    public GameObject() : this("New Game Object")
-    {
-    }
 
     public GameObject(string name, params Type[] components)
     {
@@ -104,29 +98,6 @@ public sealed class GameObject : Object
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
     public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
     public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-    public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-
-    public T GetComponentInChildren<T>(bool includeInactive = false)
-    {
-        if (!includeInactive && !activeInHierarchy)
-        {
-            return default;
-        }
-        object c = GetComponent(typeof(T));
-        if (c is not null)
-        {
-            return (T)c;
-        }
-        foreach (Transform t in transform.children)
-        {
-            T r = t.go.GetComponentInChildren<T>(includeInactive);
-            if (r is not null)
-            {
-                return r;
-            }
-        }
-        return default;
-    }
 }
 
 public class Component : Object
@@ -138,7 +109,6 @@ public class Component : Object
     public override string name { get => go.name; set => go.name = value; }
     public T GetComponent<T>() => go.GetComponent<T>();
     public Component GetComponent(Type type) => go.GetComponent(type);
-    public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 }
 
 public class Behaviour : Component
@@ -168,16 +138,7 @@ public class MonoBehaviour : Behaviour
     internal bool awoken, onEnabled, startDone;
 
     public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
-    public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
     public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time);
-
-    public void StopCoroutine(Coroutine routine)
-    {
-        if (routine is not null)
-        {
-            routine.done = true;
-        }
-    }
 }
 
 public class Transform : Component, IEnumerable
@@ -252,20 +213,13 @@ internal static class Serial
 // Instantiate: copies the tree; references into the original tree point at the matching copies.
 internal static class Cloner
 {
-    internal static Object Clone(Object original, Transform parent)
+    internal static Object Clone(Object original)
     {
         if (original is null)
         {
             throw new ArgumentException("The Object you want to instantiate is null.");
         }
         Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-        if (!(original is GameObject) && !(original is Component))
-        {
-            Object o = (Object)Activator.CreateInstance(original.GetType(), true);
-            Copy(original, o, map, 0);
-            o.objName = original.objName + "(Clone)";
-            return o;
-        }
         GameObject src = original as GameObject ?? ((Component)original).go;
         GameObject copy = Build(src, map);
         copy.objName = src.objName + "(Clone)";
@@ -275,10 +229,6 @@ internal static class Cloner
             {
                 Copy(c, pair.Value, map, 0);
             }
-        }
-        if (parent is not null)
-        {
-            copy.transform.SetParent(parent, false);
         }
         PlayerLoop.RefreshTree(copy);
         return (Object)map[original];

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine value types and attributes: Color, Color32, Vector2, Vector3, Rect, Header, CreateAssetMenu, SerializeField.
 using System;
-using System.Globalization;
 
 namespace UnityEngine;
 
@@ -24,16 +23,12 @@ public struct Color
     public static Color red => new Color(1f, 0f, 0f);
     public static Color green => new Color(0f, 1f, 0f);
     public static Color white => new Color(1f, 1f, 1f);
-    public static Color black => new Color(0f, 0f, 0f);
     public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f);
-    public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-    public static Color clear => new Color(0f, 0f, 0f, 0f);
 
     public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
     public static bool operator !=(Color x, Color y) => !(x == y);
     public override bool Equals(object other) => other is Color c && this == c;
     public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 }
 
 [Serializable]
@@ -66,10 +61,6 @@ public struct Vector2
     }
 
     public static Vector2 zero => new Vector2(0f, 0f);
-    public static bool operator ==(Vector2 p, Vector2 q) => p.x == q.x && p.y == q.y;
-    public static bool operator !=(Vector2 p, Vector2 q) => !(p == q);
-    public override bool Equals(object other) => other is Vector2 v && this == v;
-    public override int GetHashCode() => HashCode.Combine(x, y);
 }
 
 [Serializable]
