@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Hooks;
 using HooksSock;
 using UnityEngine;
@@ -301,29 +298,6 @@ public static class Escena
 	{
 		Construir(args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("TRUCO_HOST") ?? "127.0.0.1",
 			int.Parse(args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("TRUCO_PORT") ?? "10580"));
-		ConcurrentQueue<string> cola = new ConcurrentQueue<string>();
-		bool cerrada = false;
-		new Thread(() =>
-		{
-			string l;
-			while ((l = Console.ReadLine()) != null)
-				cola.Enqueue(l);
-			cerrada = true;
-		}) { IsBackground = true }.Start();
-		Stopwatch reloj = Stopwatch.StartNew();
-		double antes = 0;
-		while (!PlayerLoop.QuitRequested && !(cerrada && cola.IsEmpty))
-		{
-			string linea;
-			while (!PlayerLoop.QuitRequested && cola.TryDequeue(out linea))
-			{
-				Tocar(linea);
-			}
-			double ahora = reloj.Elapsed.TotalSeconds;
-			PlayerLoop.Step((float)(ahora - antes));
-			antes = ahora;
-			Thread.Sleep(16);
-		}
-		PlayerLoop.Shutdown();
+		PlayerLoop.Run(Tocar);
 	}
 }

@@ -1,11 +1,8 @@
 // Stand-in for the game's server: a plain loopback server on the Unity stand-in's NetworkServer, state in memory.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
@@ -48,7 +45,6 @@ public partial class Servidor
 	Dictionary<int, Sesion> sesiones = new Dictionary<int, Sesion>();
 	System.Random rnd = new System.Random();
 	Reloj reloj;
-	bool fin;
 
 	public int Iniciar(int port)
 	{
@@ -77,31 +73,17 @@ public partial class Servidor
 		var servidor = new Servidor();
 		int port = servidor.Iniciar(args.Length > 0 ? int.Parse(args[0]) : 10580);
 		Console.WriteLine("Stand-in for the game's server, listening on 127.0.0.1:" + port);
-		var lineas = new ConcurrentQueue<string>();
-		bool cerrada = false;
-		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lineas.Enqueue(l); cerrada = true; }) { IsBackground = true }.Start();
-		var reloj = Stopwatch.StartNew();
-		double antes = 0;
-		while (!servidor.fin && !(cerrada && lineas.IsEmpty))
+		PlayerLoop.Run(l =>
 		{
-			string l;
-			while (lineas.TryDequeue(out l))
+			try
 			{
-				try
-				{
-					servidor.Operador(l);
-				}
-				catch (Exception e)
-				{
-					Console.WriteLine(e.Message);
-				}
+				servidor.Operador(l);
 			}
-			double ahora = reloj.Elapsed.TotalSeconds;
-			PlayerLoop.Step((float)(ahora - antes));
-			antes = ahora;
-			Thread.Sleep(16);
-		}
-		PlayerLoop.Shutdown();
+			catch (Exception e)
+			{
+				Console.WriteLine(e.Message);
+			}
+		});
 	}
 
 	void Luego(float segundos, Action a)
@@ -294,8 +276,8 @@ public partial class Servidor
 		}
 		else if (orden == "salir")
 		{
-			fin = true;
 			Console.WriteLine("saliendo");
+			Application.Quit();
 		}
 		else
 		{

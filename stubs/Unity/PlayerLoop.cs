@@ -3,8 +3,10 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.Networking;
 
 namespace UnityEngine;
@@ -104,6 +106,37 @@ public static class PlayerLoop
             doomed.Clear();
             Array.ForEach(batch, Kill);
         }
+    }
+
+    // The host's real-time loop: about 60 frames a second, each line of standard input handed to the host between frames,
+    // until Application.Quit or the end of input; then Shutdown.
+    public static void Run(Action<string> line)
+    {
+        ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+        bool closed = false;
+        new Thread(() =>
+        {
+            string l;
+            while ((l = Console.ReadLine()) != null)
+            {
+                lines.Enqueue(l);
+            }
+            closed = true;
+        }) { IsBackground = true }.Start();
+        Stopwatch clock = Stopwatch.StartNew();
+        double before = 0;
+        while (!QuitRequested && !(closed && lines.IsEmpty))
+        {
+            while (!QuitRequested && lines.TryDequeue(out string l))
+            {
+                line(l);
+            }
+            double now = clock.Elapsed.TotalSeconds;
+            Step((float)(now - before));
+            before = now;
+            Thread.Sleep(16);
+        }
+        Shutdown();
     }
 
     public static void Shutdown()
