@@ -910,13 +910,13 @@ public class Cliente : MonoBehaviour
 
 	void OnChapasGratis(NetworkMessage netMsg)
 	{
-		// The balance is set to 100, not added to. The local cooldown is 24 hours, while the
-		// on-screen countdown starts at 11 hours, which is 39600 seconds.
+		// The balance is set to 100, not added to. The local cooldown and the on-screen countdown
+		// are both 24 hours.
 		mPlayer.lastFreeChapas = DateTime.Now.AddHours(24);
 		mPlayer.chapas = 100;
 		Interfaz.ins.tChapas.text = "100";
 		Interfaz.ins.MostrarNuevasChapas(100);
-		Interfaz.ins.StartCoroutine(Interfaz.ins.CorouChapasGratis(60*60*11));
+		Interfaz.ins.StartCoroutine(Interfaz.ins.CorouChapasGratis(60*60*24));
 		Interfaz.ins.ControlarSeleccionApuesta();
 		TrucoAnalytic.ChapasGratis ();
 	}

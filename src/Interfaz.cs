@@ -115,6 +115,7 @@ public class Interfaz : MonoBehaviour
 	void OnApplicationQuit()
 	{
 		TrucoAnalytic.EnviarHookInteraccion();
+		DiskData.Instance.SaveToDisk();
 	}
 
 	#region Paneles

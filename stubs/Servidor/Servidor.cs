@@ -192,11 +192,13 @@ public partial class Servidor
 
 	void Compra(NetworkMessage n, Sesion s, Cuenta c)
 	{
-		var r = Regex.Match(n.ReadMessage<MensajeTableMessage>().info ?? "", @"chapas_(\d+)");
-		if (!r.Success) return;
-		int v = int.Parse(r.Groups[1].Value);
-		c.chapas += v;
-		Rapido(s, Tipo.CompraEnTienda, "", v);
+		// Receipts kept offline arrive together in one message: each is credited.
+		foreach (Match r in Regex.Matches(n.ReadMessage<MensajeTableMessage>().info ?? "", @"chapas_(\d+)"))
+		{
+			int v = int.Parse(r.Groups[1].Value);
+			c.chapas += v;
+			Rapido(s, Tipo.CompraEnTienda, "", v);
+		}
 	}
 
 	void Directo(NetworkMessage n, Sesion s, Cuenta c)

@@ -198,19 +198,19 @@ public class TokenRegla : BaseReglas
 public class ReciboRegla : BaseReglas
 {
 	[Fact]
-	public void ElReciboGuardadoSinConexionSeAcreditaUnaVez()
+	public void LosRecibosGuardadosSinConexionSeAcreditanUnaVez()
 	{
 		Entrar();
 		Reconectar(() =>
 		{
 			UnityPurchasing.pagoDeTest = true;
-			Tocar("IAPManager.Comprar 0");
+			Tocar("IAPManager.Comprar 0", "IAPManager.Comprar 1");
 			UnityPurchasing.pagoDeTest = false;
 		});
-		Esperar(() => Texto("tChapas") == "2000", "compra acreditada");
+		Esperar(() => Texto("tChapas") == "7000", "compras acreditadas");
 		Reconectar(null);
 		Pasar(0.5f);
-		Assert.Equal("2000", Texto("tChapas"));
+		Assert.Equal("7000", Texto("tChapas"));
 		Assert.Equal(1, Veces("mensaje " + MessageType.VerificarCompra + " "));
 	}
 }

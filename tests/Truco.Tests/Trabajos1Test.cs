@@ -185,7 +185,7 @@ public class ChapasGratisTest : Trabajos
 		Esperar(() => Texto("tChapas") == "100", "chapas gratis");
 		Assert.True(Ve("tNuevasChapas: +100"));
 		Pasar(0.2f);
-		Assert.Equal("10h 59m", Texto("chapasGratis.tInfo"));
+		Assert.Equal("23h 59m", Texto("chapasGratis.tInfo"));
 		Assert.Equal(new[] { true, true, true, false }, Interfaz.ins.apuestas.botones.Select(b => b.interactable));
 		Tocar("Cliente.TryGetChapasGratis");
 		Pasar(1);

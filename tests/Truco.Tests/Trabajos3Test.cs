@@ -117,7 +117,7 @@ public class OpcionesTest : Base3
 
 public class GuardadoTest : Base3
 {
-	// The clan message cache goes into the save file and is shown at the next start's login.
+	// The clan message cache goes into the save file on quit and is shown at the next start's login.
 	[Fact]
 	public void LosMensajesDelGremioVuelvenEnElProximoInicio()
 	{
@@ -125,12 +125,10 @@ public class GuardadoTest : Base3
 		CrearGremio("Leones");
 		Tocar("GremioHook.EnviarMensaje rugido");
 		EsperarVer("tMensaje: rugido");
-		Tocar("Interfaz.AgregarSubPanel OpcionesHook", "OpcionesHook.CambiarSonido", "Interfaz.RetrocederPaneles");
+		Servidor otro = NuevaEscena();
 		string guardado = File.ReadAllText(Path.Combine(carpeta, "TrucoNatEliteGuardado.sav"));
 		Assert.Contains("\"lastMsgGremioID\":\"100\"", guardado);
 		Assert.Contains("\"mensaje\":\"rugido\"", guardado);
-
-		Servidor otro = NuevaEscena();
 		Entrar();
 		CrearGremio("Leones");
 		Pasar(0.5f);
