@@ -6,6 +6,7 @@ using System.Reflection;
 using Hooks;
 using HooksSock;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -220,6 +221,9 @@ public static class Escena
 		Text texto = t.GetComponent<Text>();
 		if (texto != null && !string.IsNullOrEmpty(texto.text))
 			lineas.Add(ruta + ": " + texto.text);
+		Image imagen = t.GetComponent<Image>();
+		if (imagen != null && imagen.sprite != null)
+			lineas.Add(ruta + ": " + Nombre(imagen.sprite));
 		foreach (Transform h in t)
 		{
 			if (h.gameObject.activeSelf)
@@ -228,7 +232,17 @@ public static class Escena
 	}
 
 	/// <summary>
-	/// One tap: "Tipo.Metodo args" or "Tipo#n.Metodo args" on the n-th active component of that type, "escribir campo texto", "ver" or "salir".
+	/// A card as its value and suit, the back and the hidden card by their names, any other sprite by its name.
+	/// </summary>
+	static string Nombre(Sprite s)
+	{
+		Carta c = CartaDatabase.carta.LastOrDefault(x => x.sprite == s);
+		return s == CartaDatabase.reverso?.sprite ? "reverso" : s == CartaDatabase.oculta?.sprite ? "oculta" : c != null ? c.valor + " " + Lang.Tradu(c.pinta.ToString()) : s.name;
+	}
+
+	/// <summary>
+	/// One tap: "Tipo.Metodo args" or "Tipo#n.Metodo args" on the n-th active component of that type, "escribir campo texto", "pulsar botón",
+	/// "marcar toggle", "arrastrar scroll posición", "ver" or "salir".
 	/// </summary>
 	public static void Tocar(string linea)
 	{
@@ -250,6 +264,23 @@ public static class Escena
 					string[] e = resto.Split(' ', 2);
 					Objeto(e[0]).GetComponent<InputField>().text = e.Length > 1 ? e[1] : "";
 					return;
+				case "pulsar":
+					Objeto(resto).GetComponent<Button>().onClick.Invoke();
+					return;
+				case "marcar":
+					// On, and the other toggles of its array off, as a toggle group does.
+					string grupo = resto.Split('[')[0] + "[";
+					foreach (Toggle x in Object.FindObjectsOfType<Toggle>(true).Where(x => x.name == resto || x.name.StartsWith(grupo)))
+						x.isOn = x.name == resto;
+					return;
+				case "arrastrar":
+					// The scroll view moved, then the pointer released over it.
+					string[] a = resto.Split(' ');
+					GameObject scroll = Objeto(a[0]);
+					scroll.GetComponent<ScrollRect>().horizontalNormalizedPosition = float.Parse(a[1], CultureInfo.InvariantCulture);
+					for (Transform x = scroll.transform; x != null; x = x.parent)
+						x.GetComponent<IPointerUpHandler>()?.OnPointerUp(new PointerEventData());
+					return;
 			}
 			int punto = partes[0].IndexOf('.');
 			if (punto < 0)
@@ -263,6 +294,9 @@ public static class Escena
 			{
 				ParameterInfo[] ps = m.GetParameters();
 				string[] args = ps.Length == 0 ? new string[0] : resto.Split(' ', ps.Length, StringSplitOptions.RemoveEmptyEntries);
+				// One text or field parameter and nothing after the tap: the empty text.
+				if (args.Length == 0 && ps.Length == 1 && (ps[0].ParameterType == typeof(string) || ps[0].ParameterType == typeof(InputField)))
+					args = new[] { "" };
 				if (args.Length != ps.Length || (ps.Length == 0 && resto != ""))
 					continue;
 				object r = m.Invoke(m.IsStatic ? null : b, BindingFlags.DoNotWrapExceptions, null, args.Select((a, i) => Convertir(a, ps[i].ParameterType)).ToArray(), null);

@@ -145,7 +145,11 @@ public class Transform : Component, IEnumerable
 {
     internal Transform parentT;
     internal readonly List<Transform> children = new List<Transform>();
-    public Vector3 position;
+    [SerializeField]
+    private Vector3 offset;
+
+    // The parent's position plus the own offset.
+    public Vector3 position { get => (parentT?.position ?? Vector3.zero) + offset; set => offset = value - (parentT?.position ?? Vector3.zero); }
 
     public Transform parent { get => parentT; set => SetParent(value, true); }
     public int childCount => children.Count;
@@ -157,9 +161,20 @@ public class Transform : Component, IEnumerable
     {
         if (!ReferenceEquals(parent, parentT))
         {
+            Vector3 world = position;
+            Transform previous = parent?.children.LastOrDefault();
             parentT?.children.Remove(this);
             parentT = parent;
             parent?.children.Add(this);
+            // Kept where it was, or laid out one unit below the parent's previous child, as a layout group does.
+            if (worldPositionStays)
+            {
+                position = world;
+            }
+            else
+            {
+                offset = previous is null ? Vector3.zero : previous.offset + new Vector3(0f, -1f, 0f);
+            }
             PlayerLoop.RefreshTree(go);
         }
     }

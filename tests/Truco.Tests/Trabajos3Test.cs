@@ -74,10 +74,9 @@ public class GremioTest : Base3
 		EsperarRegistro("directo 15");
 		Tocar("GremioHook.VerMiGremio");
 		EsperarVer("tCurrentPlayers: 2 / 30");
-		Tocar("SockPlayerGremio#2.AbrirSubPanel");
-		Button expulsar = Interfaz.ins.gremioHook.detallesGremio.subBotonExpulsarJugador;
-		Assert.True(expulsar.gameObject.activeSelf);
-		expulsar.onClick.Invoke();
+		Tocar("SockPlayerGremio.AbrirSubPanel", "SockPlayerGremio#2.AbrirSubPanel");
+		Assert.True(Interfaz.ins.gremioHook.detallesGremio.subBotonExpulsarJugador.gameObject.activeInHierarchy);
+		Tocar("pulsar detallesGremio.subBotonExpulsarJugador");
 		Tocar("escribir editorGremio.descripcion Rugimos", "GremioHook.EditarGremio", "GremioHook.VerMiGremio");
 		EsperarVer("tCurrentPlayers: 1 / 30");
 		Assert.Equal("Rugimos", Texto("detallesGremio.tDescripcion"));
@@ -152,15 +151,13 @@ public class MenuTest : Base3
 		Assert.True(Interfaz.ins.gremioHook.miGremioBtn.gameObject.activeSelf);
 		Tocar("MenuScroll.SeleccionarMenu 2");
 		Assert.Equal(0.25f, m.mScroll.horizontalNormalizedPosition);
-		m.mScroll.horizontalNormalizedPosition = 0.32f;
-		m.OnPointerUp(null);
+		Tocar("arrastrar mScroll 0.32");
 		Assert.Equal(0.5f, m.mScroll.horizontalNormalizedPosition);
 		Assert.True(Interfaz.ins.menuSuperior.activeSelf);
 		Assert.False(Interfaz.ins.gremioHook.miGremioBtn.gameObject.activeSelf);
 		Assert.NotEqual(Color.white, m.botones[2].image.color);
 		Assert.Equal(Color.white, m.botones[1].image.color);
-		m.mScroll.horizontalNormalizedPosition = 0.53f;
-		m.OnPointerUp(null);
+		Tocar("arrastrar mScroll 0.53");
 		Assert.Equal(0.5f, m.mScroll.horizontalNormalizedPosition);
 	}
 }
