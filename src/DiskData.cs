@@ -75,10 +75,11 @@ public class DiskData
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new DataForDiskBinder();
-            FileStream stream = File.Open(Application.persistentDataPath + "/TrucoNatEliteGuardado.sav", FileMode.Open);
-
-            DataForDisk data = (DataForDisk)bf.Deserialize(stream);
-            stream.Close();
+            DataForDisk data;
+            using (FileStream stream = File.Open(Application.persistentDataPath + "/TrucoNatEliteGuardado.sav", FileMode.Open))
+            {
+                data = (DataForDisk)bf.Deserialize(stream);
+            }
 
             // Only fields present in the saved JSON are overwritten. Fields added later keep their
             // initializer or default values, not the first-run defaults below.
@@ -116,7 +117,7 @@ public class DiskData
     // Transformar los datos en un array que pueda ser guardado en bd
     public byte[] ToBytes()
     {
-        return System.Text.Encoding.Default.GetBytes(ToString());
+        return System.Text.Encoding.Default.GetBytes(JsonUtility.ToJson(this));
     }
 
     public void SaveToDisk()

@@ -238,11 +238,12 @@ namespace Hooks
         public void BorrarMensajesDelPanel()
         {
             // Destroy is deferred to the end of the frame, so the children can be iterated while
-            // they are removed.
+            // they are removed. The friendly table rows go with them, so their cache is emptied.
             foreach(Transform msg in mensajesContent)
             {
                 Destroy(msg.gameObject);
             }
+            cacheMesaDeGremio.Clear();
         }
         #endregion
 

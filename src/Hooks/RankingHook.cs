@@ -132,8 +132,7 @@ namespace Hooks
             if (peticionRanking.ContainsKey(currentTrofeoSelected + ":" + isGlobal) &&
                 DateTime.Now < peticionRanking[currentTrofeoSelected + ":" + isGlobal])
             {
-                // Cache hit: the stored string is re-rendered, which also pushes the cache expiry
-                // another minute forward.
+                // Cache hit: the stored string is re-rendered; the expiry stays as the reply set it.
                 if (currentTrofeoSelected == 0 || currentTrofeoSelected == 1)
                 {
                     MostrarRankingNormal(rankingVisto[currentTrofeoSelected + ":" + isRankingGlobal]);
@@ -151,13 +150,15 @@ namespace Hooks
         }
 
         /// <summary>
-        /// _temporadaTime is a Windows file time in UTC; subtracting local DateTime.Now gives the
-        /// seconds used by the countdown.
+        /// _temporadaTime is a Windows file time in UTC; subtracting DateTime.UtcNow gives the
+        /// seconds used by the countdown. The reply is cached for a minute under its own trophy type.
         /// </summary>
         public void MostrarRanking(string info, int mesTemporada, int tipoDeTrofeo, long _temporadaTime)
         {
+            peticionRanking[tipoDeTrofeo + ":" + isRankingGlobal] = DateTime.Now.AddMinutes(1);
+            rankingVisto[tipoDeTrofeo + ":" + isRankingGlobal] = info;
             DateTime temporadaTime = DateTime.FromFileTimeUtc(_temporadaTime);
-            temporadaRanked = (temporadaTime - DateTime.Now).TotalSeconds;
+            temporadaRanked = (temporadaTime - DateTime.UtcNow).TotalSeconds;
             if (tipoDeTrofeo == 0 || tipoDeTrofeo == 1)
             {
                 // The year is always the current local year, not one sent by the server.
@@ -172,11 +173,6 @@ namespace Hooks
 
         private void MostrarRankingNormal(string info)
         {
-            // The cache key uses the selection current when the reply arrives, so switching type
-            // or scope before it comes back stores it under the new key.
-            peticionRanking[currentTrofeoSelected + ":" + isRankingGlobal] = DateTime.Now.AddMinutes(1);
-            rankingVisto[currentTrofeoSelected + ":" + isRankingGlobal] = info;
-
             List<JsonRanking> players = new List<JsonRanking>();
             if (info.Length > 0)
             {
@@ -212,9 +208,6 @@ namespace Hooks
 
         private void MostrarRankingGloria(string info)
         {
-            peticionRanking[currentTrofeoSelected + ":" + isRankingGlobal] = DateTime.Now.AddMinutes(1);
-            rankingVisto[currentTrofeoSelected + ":" + isRankingGlobal] = info;
-
             List<JsonRanking> players = new List<JsonRanking>();
             if (info.Length > 0)
             {

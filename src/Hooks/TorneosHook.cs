@@ -157,6 +157,7 @@ namespace Hooks
                 Destroy(child.gameObject);
             }
 
+            StopAllCoroutines();
             if (info.fase == 0)
             {
                 GameObject headerPremios = Instantiate(detallesTorneo.headerPremioPrefab);
@@ -172,8 +173,7 @@ namespace Hooks
                         tInfo.trofeosPorPuesto.Count > i ? tInfo.trofeosPorPuesto[i].trofeos : 0);
                 }
 
-                // The coroutine stops once the panel is inactive; reopening details starts a new
-                // one, and an older one still running writes to the same text.
+                // The coroutine stops once the panel is inactive or other details open.
                 StartCoroutine(TiempoDeRegistro(info.tiempo));
             }
             else if (info.fase == 1)

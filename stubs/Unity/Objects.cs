@@ -138,6 +138,7 @@ public class MonoBehaviour : Behaviour
     internal bool awoken, onEnabled, startDone;
 
     public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
+    public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
     public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time);
 }
 

@@ -20,6 +20,26 @@ public abstract class Trabajos2 : Base
 
 public class RankingTest : Trabajos2
 {
+	static readonly string zona = Environment.GetEnvironmentVariable("TZ");
+
+	// The player's clock is three hours behind UTC.
+	public RankingTest()
+	{
+		Zona("America/Argentina/Buenos_Aires");
+	}
+
+	public override void Dispose()
+	{
+		Zona(zona);
+		base.Dispose();
+	}
+
+	static void Zona(string tz)
+	{
+		Environment.SetEnvironmentVariable("TZ", tz);
+		TimeZoneInfo.ClearCachedData();
+	}
+
 	[Fact]
 	public void CadaRankingMuestraLaFilaPropiaConSusTrofeosYLaTemporada()
 	{

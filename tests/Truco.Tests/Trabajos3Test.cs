@@ -44,6 +44,7 @@ public class GremioTest : Base3
 		EsperarVer("tPlayersMesa: 1 / 4");
 		Tocar("SockMesaGremio.UnirseEnMesa");
 		EsperarVer("tPlayersMesa: 2 / 4");
+		int mesa = GremioHook.MiMesaAmistosa;
 		Tocar("SockMesaGremio.SalirDeMesa");
 		EsperarVer("tPlayersMesa: 1 / 4");
 		Tocar("GremioHook.AbriPanelCrearMesaAmistosa", "GremioHook.CrearMesaAmistosa");
@@ -62,6 +63,14 @@ public class GremioTest : Base3
 		Pasar(Frame);
 		Assert.False(Ve("hola tigres"));
 		Assert.Empty(DiskData.Instance.mensajes);
+
+		// Back in the clan, b's table shows again once it changes.
+		Tocar("GremioHook.UnirseEnGremio");
+		Esperar(() => Interfaz.ins.gremioHook.enGremioPanel.activeInHierarchy, "de vuelta en el gremio");
+		NetworkClient c = Otro("token-c");
+		Directo(c, 15, "100");
+		c.Send((short)GeneralHook.SockTypes.MesaDeGremio, new FastDirectMessage { aux = mesa });
+		EsperarVer("tPlayersMesa: 2 / 4");
 	}
 
 	// The leader creates, expels a member, edits the description and sees the best clans.
