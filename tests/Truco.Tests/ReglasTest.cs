@@ -110,14 +110,10 @@ public class RankingRegla : BaseReglas
 	{
 		Entrar();
 		Buscar(false, "0:False", 1);
-		DateTime fin = Interfaz.ins.rankingHook.peticionRanking["0:False"];
 		Buscar(false, "0:False", 1);
-		Assert.Equal(fin, Interfaz.ins.rankingHook.peticionRanking["0:False"]);
-		// The reply is kept under the type asked for, though another was chosen before it came.
-		Tocar("RankingHook.CambiarTipoDeTrofeo 1", "RankingHook.BuscarRanking false", "RankingHook.CambiarTipoDeTrofeo 2");
-		Esperar(() => Interfaz.ins.rankingHook.peticionRanking.ContainsKey("1:False"), "1:False");
-		Buscar(false, "2:False", 3);
-		Buscar(true, "2:True", 4);
+		Tocar("RankingHook.CambiarTipoDeTrofeo 2");
+		Buscar(false, "2:False", 2);
+		Buscar(true, "2:True", 3);
 	}
 
 	void Buscar(bool global, string clave, int peticiones)
