@@ -178,7 +178,7 @@ namespace Hooks
             messageMsg.mType = 12; //Mensaje de un chat de gremio
             messageMsg.info = input.text;
             
-            Interfaz.ins.mClient.GeneralSend(122, messageMsg);
+            Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, messageMsg);
             input.text = string.Empty;
             TrucoAnalytic.HookInteraccion.mensajesGremioEnviados++;
         }
@@ -267,7 +267,7 @@ namespace Hooks
 
             // The details panel opens in its loading state right away, and the server reply or the
             // not-found message replaces it.
-            Interfaz.ins.mClient.GeneralSend(122, messageMsg);
+            Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, messageMsg);
 
             Interfaz.ins.AgregarSubPanel(detallesGremio.panel);
             detallesGremio.panelCarga.SetActive(true);
@@ -394,7 +394,7 @@ namespace Hooks
             unirseMsg.mType = 15;//Fast direct message para pedir unirse a un gremio
             unirseMsg.info = currentGremioSelected;
             
-            Interfaz.ins.mClient.GeneralSend(122, unirseMsg);
+            Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, unirseMsg);
 
             Interfaz.ins.OcultarSubPaneles();
             TrucoAnalytic.HookInteraccion.unionEnGremio++;
@@ -406,7 +406,7 @@ namespace Hooks
             
             unirseMsg.mType = 16;//Fast direct message para salirse de un gremio
             
-            Interfaz.ins.mClient.GeneralSend(122, unirseMsg);
+            Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, unirseMsg);
 
             Interfaz.ins.OcultarSubPaneles();
         }
@@ -427,7 +427,7 @@ namespace Hooks
                                 editorGremio.visibilidad[1].isOn ? 1 :
                                 2;
 
-                Interfaz.ins.mClient.GeneralSend(122, editar);
+                Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, editar);
 
                 Interfaz.ins.OcultarSubPaneles();
             }
@@ -472,8 +472,8 @@ namespace Hooks
                                         editorCrearGremio.visibilidad[1].isOn ? 1 :
                                         2;
             
-            // Clan creation uses message id 130 instead of the 122 fast direct message.
-            Interfaz.ins.mClient.GeneralSend(130, crearGremio);
+            // Clan creation is sent as its own message, not as a fast direct message.
+            Interfaz.ins.mClient.GeneralSend(MessageType.CrearGremio, crearGremio);
             Interfaz.ins.OcultarSubPaneles();
         }
         #endregion
@@ -493,7 +493,7 @@ namespace Hooks
             FastDirectMessage mejoresGremiosMsg = new FastDirectMessage();
             mejoresGremiosMsg.mType = 18;//fast direct message para pedir mejores gremios
             
-            Interfaz.ins.mClient.GeneralSend(122, mejoresGremiosMsg);            
+            Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, mejoresGremiosMsg);            
         }
 
         public void MostrarMejoresGremios(string cadenaGremios)
@@ -523,12 +523,12 @@ namespace Hooks
 
             expulsarMsg.mType = 19; //fastDm expulsar jugador
             expulsarMsg.info = playerID;
-            Interfaz.ins.mClient.GeneralSend(122, expulsarMsg);
+            Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, expulsarMsg);
             Interfaz.ins.PlayButtonSound();
         }
         #endregion
     
-        #region logica amostosa
+        #region logica amistosa
         public static void OnMensajeMesaGremio(NetworkMessage netMsg)
         {
             var mesaActualizada = netMsg.ReadMessage<ChatMesaAmistosa>();
@@ -586,7 +586,7 @@ namespace Hooks
             nuevaMesaMsg.aux = panelMesaAmistosa.tamañoMesa[0].isOn ? 2 : 4; //2 : 4 players
             nuevaMesaMsg.info = panelMesaAmistosa.descripcion.text;
 
-            Interfaz.ins.mClient.GeneralSend(122, nuevaMesaMsg);
+            Interfaz.ins.mClient.GeneralSend(MessageType.FastDirectMessage, nuevaMesaMsg);
             Interfaz.ins.RetrocederPaneles();
             Interfaz.ins.PlayButtonSound();
         }
