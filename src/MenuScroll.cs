@@ -24,7 +24,7 @@ public class MenuScroll : MonoBehaviour, IPointerUpHandler, IPointerDownHandler,
 
         // Five buttons give a step of 0.25 and keys 0, 0.25, 0.5, 0.75 and 1. These values are
         // exact as floats, so the snap values match the keys.
-        float buttonStepWidth = 1.0f / (botones.Length - 1); ;
+        float buttonStepWidth = 1.0f / (botones.Length - 1);
         float totalWidth = 0.0f;
 
         for (int i = 0; i < botones.Length; i++)
@@ -36,7 +36,7 @@ public class MenuScroll : MonoBehaviour, IPointerUpHandler, IPointerDownHandler,
 
     public void OnPointerUp(PointerEventData mEvent)
     {
-        NuevaFuncion();
+        AjustarScroll();
     }
 
     public void OnPointerDown(PointerEventData mEvent)
@@ -49,15 +49,15 @@ public class MenuScroll : MonoBehaviour, IPointerUpHandler, IPointerDownHandler,
 
     public void OnPointerExit(PointerEventData mEvent)
     {
-        NuevaFuncion();
+        AjustarScroll();
     }
 
     public void CambiarPantalla()
     {
-        NuevaFuncion();
+        AjustarScroll();
     }
 
-    void NuevaFuncion()
+    void AjustarScroll()
     {
         // A drag past the 0.05 margin moves one screen per release, however far it went. A smaller
         // drag snaps back.

@@ -87,14 +87,13 @@ public static class TrucoAnalytic
     #region G.I.P.
     private static DateTime ultimaBusquedaDePartida;
     /// <summary>
-    /// The search start is recorded here, and the wait is measured from it at send time. The keys
-    /// are literals that must match the PARAM_ constants.
+    /// The search start is recorded here, and the wait is measured from it at send time.
     /// </summary>
     public static void NuevosDatosPartidaPreferencia(int tamañoMesa, int cantApuesta)
     {
         ultimaBusquedaDePartida = DateTime.Now;
-        PartidaPreferencia.dict["tamaño_mesa"] = tamañoMesa;
-        PartidaPreferencia.dict["valor_apuesta"] = cantApuesta;
+        PartidaPreferencia.dict[PartidaPreferencia.PARAM_TAMAÑOMESA] = tamañoMesa;
+        PartidaPreferencia.dict[PartidaPreferencia.PARAM_APUESTA] = cantApuesta;
         PartidaPreferencia.nuevaPartidaPreferencia = true;
     }
     public static void EnviarDatosPartidaPreferencia()
@@ -107,7 +106,7 @@ public static class TrucoAnalytic
 
         // Truncated to whole seconds: a 12.9 s wait sends 12.
         int tiempoEspera = (int)(DateTime.Now - ultimaBusquedaDePartida).TotalSeconds;
-        PartidaPreferencia.dict["tiempo_buscando"] = tiempoEspera;
+        PartidaPreferencia.dict[PartidaPreferencia.PARAM_TIEMPOBUSCANDO] = tiempoEspera;
 
         Debug.Log("Tiempo de busqueda: " + tiempoEspera);
 
@@ -148,11 +147,11 @@ public static class TrucoAnalytic
         PartidaSession.dict.Clear();
     }
 
-    public static void BusquedaEnRanking(bool isGlobal, int tamañoMesa)
+    public static void BusquedaEnRanking(bool isGlobal, int tipoDeTrofeo)
     {
         Misc.dict.Clear();
         Misc.dict[Misc.PARAM_UBICACION_RANKING] = isGlobal;
-        Misc.dict[Misc.PARAM_TIPO_RANKING] = tamañoMesa;
+        Misc.dict[Misc.PARAM_TIPO_RANKING] = tipoDeTrofeo;
 
         Analytics.CustomEvent(Misc.EVENT_NAME, Misc.dict);
     }
