@@ -212,7 +212,7 @@ public class Cliente : MonoBehaviour
 		{
 			BuscarPartida(10, 2);
 		}
-		if (command == ("CancelarBuscar"))
+		if (command == "CancelarBuscar")
 		{
 			CancelarBusqueda();
 		}
@@ -461,8 +461,8 @@ public class Cliente : MonoBehaviour
 				Interfaz.ins.GetPlayer(RealPos(i)).GetImageByUrl(imagesUrl[i]);
 			}
 
-			Interfaz.ins.game.teamPoint[0].text = (IsEspectador ? Lang.Tradu("Equipo") + " <color=yellow>A: </color>" : Lang.Tradu("TU EQUIPO") + ": ") + teamPoints[0].ToString ();
-			Interfaz.ins.game.teamPoint[1].text = (IsEspectador ? Lang.Tradu("Equipo") + " <color=red>B: </color>" : Lang.Tradu("RIVAL") + ": ") + teamPoints[1].ToString ();
+			Interfaz.ins.game.teamPoint[0].text = (IsEspectador ? Lang.Tradu("Equipo") + " <color=yellow>A: </color>" : Lang.Tradu("TU EQUIPO") + ": ") + teamPoints[0];
+			Interfaz.ins.game.teamPoint[1].text = (IsEspectador ? Lang.Tradu("Equipo") + " <color=red>B: </color>" : Lang.Tradu("RIVAL") + ": ") + teamPoints[1];
 
 			if (msg.currentVira >= 0)
 			{

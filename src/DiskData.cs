@@ -13,11 +13,11 @@ using UnityEngine;
 /// </summary>
 public class DiskData
 {
-    #region Singlenton
-    private static DiskData instace = null;
+    #region Singleton
+    private static DiskData instance = null;
     public static DiskData Instance
     {
-        get { return instace; }
+        get { return instance; }
     }
     #endregion
 
@@ -26,7 +26,7 @@ public class DiskData
     {
         LoadFromDisk();
 
-        instace = this;
+        instance = this;
     }
     #endregion
 

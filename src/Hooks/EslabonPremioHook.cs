@@ -20,10 +20,10 @@ namespace Hooks
 
 			// A single-place range shows as "3.", and a span shows as "4 - 10".
 			if (rangoInferior == rangoSuperior)
-				tRango.text = (rangoInferior) + ".";
+				tRango.text = rangoInferior + ".";
 			else
-				tRango.text = (rangoInferior) + " - " + (rangoSuperior);
-			tChapas.text = (chapas).ToString();
+				tRango.text = rangoInferior + " - " + rangoSuperior;
+			tChapas.text = chapas.ToString();
 			tTrofeos.text = trofeos > 0 ? trofeos.ToString() : "---";
 		}
 	}

@@ -73,7 +73,7 @@ namespace Hooks
 			}
 			else
 			{
-				tRegistrados.text = (tInfo.inscripcionesMaximas).ToString();
+				tRegistrados.text = tInfo.inscripcionesMaximas.ToString();
 				tTiempo.text = "---";
 			}
 		}
@@ -96,7 +96,7 @@ namespace Hooks
 				yield return null;
 			}
 			// When the countdown ends, the row removes itself from the list.
-			Destroy(this.gameObject);
+			Destroy(gameObject);
 			yield return null;
 		}
 

@@ -70,7 +70,7 @@ namespace Hooks
                 // This branch only runs above 3600 s and below one day, so hours stay at 1 to 23.
                 hours = (int)Math.Floor(temporadaRanked / 60 / 60);
                 mins = (int)((temporadaRanked % (60 * 60)) / 60);
-                secs = (int)((temporadaRanked % (60)));
+                secs = (int)(temporadaRanked % 60);
                 temporadaText.text = hours.ToString("00") + "h:" + mins.ToString("00") + "m:" + secs.ToString("00") + "s";
             }
             else if (temporadaRanked > 0)
@@ -79,7 +79,7 @@ namespace Hooks
                 // and does not use it.
                 hours = (int)Math.Floor(temporadaRanked / 60 / 60);
                 mins = (int)((temporadaRanked % (60 * 60)) / 60);
-                secs = (int)((temporadaRanked % (60)));
+                secs = (int)(temporadaRanked % 60);
                 temporadaText.text = "00h:" + mins.ToString("00") + "m:" + secs.ToString("00") + "s";
             }
             else
@@ -125,7 +125,7 @@ namespace Hooks
                 Destroy(child.gameObject);
             }
 
-            Interfaz.ins.AgregarSubPanel((currentTrofeoSelected == 0 || currentTrofeoSelected == 1 ? normalWindow.panel : gloriaWindow.panel));
+            Interfaz.ins.AgregarSubPanel(currentTrofeoSelected == 0 || currentTrofeoSelected == 1 ? normalWindow.panel : gloriaWindow.panel);
 
             //Comprobamos si no ha enviado peticiones
 
@@ -228,7 +228,7 @@ namespace Hooks
                 gloriaWindow.tSinJugadores.text = string.Empty;
                 for (int i = 0; i < players.Count; i++)
                 {
-                    // Same parsing and caching as the normal ranking, but rows use the glory
+                    // Same parsing as the normal ranking, but rows use the glory
                     // prefab and there is no season title.
                     HooksSock.SockGloria s = Instantiate(sockRankingGloriaPrefab).GetComponent<HooksSock.SockGloria>();
                     s.transform.SetParent(gloriaWindow.content, false);

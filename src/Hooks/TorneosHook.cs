@@ -44,7 +44,7 @@ namespace Hooks
 
             // Throttles list requests to one per second; taps inside that window are ignored, and
             // so is the tab highlight.
-            lastQueryTime = DateTime.Now.AddSeconds(1f);
+            lastQueryTime = DateTime.Now.AddSeconds(1);
 
             Interfaz.ins.mClient.PedirTorneos(tipo);
 
@@ -377,15 +377,15 @@ namespace Hooks
                 segundos -= Time.deltaTime;
                 if (segundos > 3600)
                 {
-                    detallesTorneo.tTiempo.text = infoInicial + Math.Floor((segundos / 3600)) + "h " + Math.Floor(((segundos % 3600) / 60)) + "m";
+                    detallesTorneo.tTiempo.text = infoInicial + Math.Floor(segundos / 3600) + "h " + Math.Floor((segundos % 3600) / 60) + "m";
                 }
                 else if (segundos > 60)
                 {
-                    detallesTorneo.tTiempo.text = infoInicial + Math.Floor((segundos / 60)) + "m " + (int)(segundos % 60) + "s";
+                    detallesTorneo.tTiempo.text = infoInicial + Math.Floor(segundos / 60) + "m " + (int)(segundos % 60) + "s";
                 }
                 else
                 {
-                    detallesTorneo.tTiempo.text = infoInicial + (int)(segundos) + "s";
+                    detallesTorneo.tTiempo.text = infoInicial + (int)segundos + "s";
                 }
                 yield return null;
             }
