@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
-public abstract class Base3 : Base
+public abstract class BaseReinicio : Base
 {
 	/// <summary>The next start: a new scene and a new server, same data folder.</summary>
 	protected static Servidor NuevaEscena()
@@ -18,7 +18,7 @@ public abstract class Base3 : Base
 	}
 }
 
-public class GremioTest : Base3
+public class GremioTest : BaseReinicio
 {
 	// Search, details, join another's public clan, messages, a friendly table, member panel, leave.
 	[Fact]
@@ -95,7 +95,7 @@ public class GremioTest : Base3
 	}
 }
 
-public class OpcionesTest : Base3
+public class OpcionesTest : BaseReinicio
 {
 	[Fact]
 	public void SeGuardanAlCerrarYSiguenEnElProximoInicio()
@@ -123,7 +123,7 @@ public class OpcionesTest : Base3
 	}
 }
 
-public class GuardadoTest : Base3
+public class GuardadoTest : BaseReinicio
 {
 	// The clan message cache goes into the save file on quit and is shown at the next start's login.
 	[Fact]
@@ -148,7 +148,7 @@ public class GuardadoTest : Base3
 	}
 }
 
-public class MenuTest : Base3
+public class MenuTest : BaseReinicio
 {
 	[Fact]
 	public void DesplazaYCambiaDePestaña()
@@ -171,7 +171,7 @@ public class MenuTest : Base3
 	}
 }
 
-public class AvisosTest : Base3
+public class AvisosTest : BaseReinicio
 {
 	// Account already connected, maintenance (accepting reconnects), maintenance notice, update needed, kicked.
 	[Fact]
@@ -201,7 +201,7 @@ public class AvisosTest : Base3
 	}
 }
 
-public class AnaliticaTest : Base3
+public class AnaliticaTest : BaseReinicio
 {
 	[Fact]
 	public void EventosDeAnalitica()

@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
-public abstract class Trabajos : Base
+public abstract class BasePartida : Base
 {
 	protected static bool Activo(string objeto)
 	{
@@ -39,7 +39,7 @@ public class InicioTest : Base
 	}
 }
 
-public class LoginCorreoTest : Trabajos
+public class LoginCorreoTest : BasePartida
 {
 	[Fact]
 	public void ElCorreoEntraEnOtraCuenta()
@@ -52,7 +52,7 @@ public class LoginCorreoTest : Trabajos
 	}
 }
 
-public class ConexionTest : Trabajos
+public class ConexionTest : BasePartida
 {
 	[Fact]
 	public void SeñalYDesconexionManual()
@@ -85,7 +85,7 @@ public class ConexionTest : Trabajos
 	}
 }
 
-public class BusquedaTest : Trabajos
+public class BusquedaTest : BasePartida
 {
 	[Fact]
 	public void CancelarYApuestasSegunSaldo()
@@ -99,7 +99,7 @@ public class BusquedaTest : Trabajos
 	}
 }
 
-public class MesaTest : Trabajos
+public class MesaTest : BasePartida
 {
 	[Fact]
 	public void PartidaCompleta()
@@ -144,7 +144,7 @@ public class MesaTest : Trabajos
 	}
 }
 
-public class ConsolaTest : Trabajos
+public class ConsolaTest : BasePartida
 {
 	static void Consola(string orden)
 	{
@@ -173,7 +173,7 @@ public class ConsolaTest : Trabajos
 	}
 }
 
-public class ChapasGratisTest : Trabajos
+public class ChapasGratisTest : BasePartida
 {
 	[Fact]
 	public void ChapasGratisYCuentaAtras()

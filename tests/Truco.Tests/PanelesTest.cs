@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-public abstract class Trabajos2 : Base
+public abstract class BasePaneles : Base
 {
 	/// <summary>The texts on screen of every object of that name, in order.</summary>
 	protected static string[] Columna(string campo)
@@ -18,7 +18,7 @@ public abstract class Trabajos2 : Base
 	}
 }
 
-public class RankingTest : Trabajos2
+public class RankingTest : BasePaneles
 {
 	static readonly string zona = Environment.GetEnvironmentVariable("TZ");
 
@@ -63,7 +63,7 @@ public class RankingTest : Trabajos2
 	}
 }
 
-public class PerfilTest : Trabajos2
+public class PerfilTest : BasePaneles
 {
 	[Fact]
 	public void ElPerfilSeAbreDesdeUnaFilaDelRankingYDesdeElPanelDeMiembro()
@@ -86,7 +86,7 @@ public class PerfilTest : Trabajos2
 	}
 }
 
-public class AliasTest : Trabajos2
+public class AliasTest : BasePaneles
 {
 	[Fact]
 	public void ElAliasSeRechazaPorLaReglaOPorEstarTomadoYSeAcepta()
@@ -107,7 +107,7 @@ public class AliasTest : Trabajos2
 	}
 }
 
-public class MesasActivasTest : Trabajos2
+public class MesasActivasTest : BasePaneles
 {
 	[Fact]
 	public void LaMesaDeLosBotsSeMiraComoEspectadorHastaElFinDeLaMano()
@@ -132,7 +132,7 @@ public class MesasActivasTest : Trabajos2
 	}
 }
 
-public class TiendaTest : Trabajos2
+public class TiendaTest : BasePaneles
 {
 	[Fact]
 	public void LaTiendaSeHabilitaNoAcreditaLoImpagoYAcreditaLoPagado()
@@ -161,7 +161,7 @@ public class TiendaTest : Trabajos2
 	}
 }
 
-public class TorneosTest : Trabajos2
+public class TorneosTest : BasePaneles
 {
 	[Fact]
 	public void ListaDetalleRegistroYCancelacion()
@@ -216,7 +216,7 @@ public class TorneosTest : Trabajos2
 	}
 }
 
-public class ChatTest : Trabajos2
+public class ChatTest : BasePaneles
 {
 	[Fact]
 	public void ElChatEnviaRecibeSilenciaYAbreElPanelYElPerfilDeLaFila()
